@@ -1,4 +1,5 @@
 using UnityEngine;
+using SecureMe;
 
 /// <summary>
 /// Persistent player data kept in SecurePrefs; every setter saves immediately.

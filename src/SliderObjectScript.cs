@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A rail: SlidingPhysicsState pulls the board down to BottomPosition while it grinds.
+/// </summary>
+public class SliderObjectScript : MonoBehaviour {
+
+	public Transform BottomPosition;
+}
