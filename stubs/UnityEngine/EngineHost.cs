@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        public const float FrameTime = 0.02f;
+        internal const float FrameTime = 0.02f;
 
         internal static List<GameObject> objects = new List<GameObject>();
         public static IEnumerable<GameObject> SceneObjects { get { return objects; } }
