@@ -72,7 +72,6 @@ namespace UnityEngine
             foreach (var go in objects.ToArray()) MarkDestroying(go);
             foreach (var go in objects.ToArray()) DestroyNow(go);
             toDestroy.Clear();
-            objects.Clear();
             building = true;
             scenes[scene]();
             building = false;
@@ -94,24 +93,21 @@ namespace UnityEngine
             return c.awoken && !c.destroying && !c.Gone && c.gameObject.activeInHierarchy;
         }
 
-        static void Send(string message)
-        {
-            foreach (var c in Live())
-            {
-                if (!Receives(c)) continue;
-                EnsureStarted(c);
-                if (Receives(c)) Call(c, message);
-            }
-        }
+        static void Send(string message) { Deliver(Live(), message); }
 
         /// <summary>A message to the scripts of one object, as collisions send them.</summary>
         internal static void SendTo(GameObject go, string message, object argument)
         {
-            foreach (var c in go.components.OfType<MonoBehaviour>().ToList())
+            Deliver(go.components.OfType<MonoBehaviour>().ToList(), message, argument);
+        }
+
+        static void Deliver(List<MonoBehaviour> scripts, string message, params object[] arguments)
+        {
+            foreach (var c in scripts)
             {
                 if (!Receives(c)) continue;
                 EnsureStarted(c);
-                if (Receives(c)) Call(c, message, argument);
+                if (Receives(c)) Call(c, message, arguments);
             }
         }
 
