@@ -100,14 +100,13 @@ public static class Program
             + " speed " + stats.speed.ToString("F1") + " state " + skate.skatePhysics.GetType().Name
             + " grounded " + skate.skatePhysics.isGrounded + " alive " + skate.isAlive);
         Console.WriteLine("money " + stats.money + " energy " + stats.energy + " effects: " + string.Join(", ", skate.Stats.EffectList.Select(e => e.name).DefaultIfEmpty("none")));
-        Console.WriteLine("shoes " + (skate.shoes1.activeSelf ? "shown" : "hidden") + ", foot markers " + Count<TouchObj>()
+        Console.WriteLine("shoes " + (skate.shoes1.activeSelf ? "shown" : "hidden") + ", foot markers " + All().Count(go => go.GetComponent<TouchObj>() != null)
             + ", coin particles " + All().Count(go => go.name.StartsWith("CoinUpParticle")) + ", lit " + string.Join(", ", All().Where(go => go.GetComponent<Light>() is Light l && l.enabled).Select(go => go.name)));
         Console.WriteLine("playing: " + string.Join(", ", All().Select(Playing).Where(s => s != null).DefaultIfEmpty("nothing")));
         Console.WriteLine("camera at " + Camera.main.transform.position);
     }
 
     static GameObject[] All() { return EngineHost.SceneObjects.ToArray(); }
-    static int Count<T>() where T : Component { return All().Count(go => go.GetComponent<T>() != null); }
 
     static string Playing(GameObject go)
     {

@@ -48,7 +48,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Input.BeginFrame();
-            foreach (var c in Live()) EnsureStarted(c);
+            foreach (var c in Components<MonoBehaviour>()) EnsureStarted(c);
             Time.Advance(FrameTime);
             accumulated += FrameTime * Time.timeScale;
             while (accumulated >= Time.fixedDeltaTime - 1e-6)
@@ -83,9 +83,10 @@ namespace UnityEngine
             return objects.Where(go => !go.destroying && go.activeInHierarchy);
         }
 
-        static List<MonoBehaviour> Live()
+        /// <summary>The components of type T on the active objects of the scene.</summary>
+        internal static List<T> Components<T>()
         {
-            return ActiveObjects().SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
+            return ActiveObjects().SelectMany(go => go.components).OfType<T>().ToList();
         }
 
         static bool Receives(Component c)
@@ -93,7 +94,7 @@ namespace UnityEngine
             return c.awoken && !c.destroying && !c.Gone && c.gameObject.activeInHierarchy;
         }
 
-        static void Send(string message) { Deliver(Live(), message); }
+        static void Send(string message) { Deliver(Components<MonoBehaviour>(), message); }
 
         /// <summary>A message to the scripts of one object, as collisions send them.</summary>
         internal static void SendTo(GameObject go, string message, object argument)
@@ -224,11 +225,9 @@ namespace UnityEngine
 
             var root = (GameObject)map[original];
             root.name += "(Clone)";
-            Vector3 p = original.transform.position;
-            Quaternion r = original.transform.rotation;
             root.transform.parent = null;
-            root.transform.position = position ?? p;
-            root.transform.rotation = rotation ?? r;
+            root.transform.position = position ?? original.transform.position;
+            root.transform.rotation = rotation ?? original.transform.rotation;
             objects.AddRange(clones);
             Wake(root);
             return root;

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -40,13 +41,7 @@ namespace UnityEngine
         /// <summary>Carried out at the end of the frame; no messages reach the object meanwhile.</summary>
         public static void Destroy(Object obj) { EngineHost.Destroy(obj); }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var go in EngineHost.ActiveObjects())
-                foreach (var c in go.components)
-                    if (c is T found && !c.destroyed) return found;
-            return null;
-        }
+        public static T FindObjectOfType<T>() where T : Object { return EngineHost.Components<T>().FirstOrDefault(); }
     }
 
     public sealed class GameObject : Object

@@ -98,7 +98,7 @@ namespace UnityEngine
 
         static List<T> All<T>() where T : Component
         {
-            return EngineHost.ActiveObjects().SelectMany(go => go.components).OfType<T>().Where(c => !c.destroying).ToList();
+            return EngineHost.Components<T>().Where(c => !c.destroying).ToList();
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
@@ -160,18 +160,20 @@ namespace UnityEngine
                     if (begins)
                         foreach (var joint in body.gameObject.components.OfType<FixedJoint>().ToList())
                             if (body.mass * -Vector3.Dot(speed, normal) > joint.breakForce) Object.Destroy(joint);
-                    string message = begins ? "OnCollisionEnter" : "OnCollisionStay";
-                    EngineHost.SendTo(body.gameObject, message, new Collision { collider = other, contacts = new[] { new ContactPoint { normal = normal } } });
-                    EngineHost.SendTo(other.gameObject, message, new Collision { collider = own, contacts = new[] { new ContactPoint { normal = -normal } } });
+                    Tell(begins ? "OnCollisionEnter" : "OnCollisionStay", own, other, normal);
                 }
             }
             foreach (var (own, other) in contacts.Except(found))
-                if (own && other && !own.destroying && !other.destroying)
-                {
-                    EngineHost.SendTo(own.gameObject, "OnCollisionExit", new Collision { collider = other, contacts = new ContactPoint[0] });
-                    EngineHost.SendTo(other.gameObject, "OnCollisionExit", new Collision { collider = own, contacts = new ContactPoint[0] });
-                }
+                if (own && other && !own.destroying && !other.destroying) Tell("OnCollisionExit", own, other, null);
             contacts = found;
+        }
+
+        // The message to the scripts of both objects, each told of the other collider; an ended contact has no points.
+        static void Tell(string message, BoxCollider body, BoxCollider other, Vector3? normal)
+        {
+            ContactPoint[] Points(float sign) { return normal.HasValue ? new[] { new ContactPoint { normal = normal.Value * sign } } : new ContactPoint[0]; }
+            EngineHost.SendTo(body.gameObject, message, new Collision { collider = other, contacts = Points(1) });
+            EngineHost.SendTo(other.gameObject, message, new Collision { collider = body, contacts = Points(-1) });
         }
 
         // Boxes that overlap or touch; normal points from other toward body along the axis of least overlap.
