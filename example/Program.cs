@@ -72,6 +72,7 @@ public static class Program
             case "press buy": Find<SkateListMenuController>()?.BuyApprove(); break;
             case "press close": Find<BuySkatePopup>()?.HidePressed(); break;
             case "effect": if (Find<SkateScript>() != null) EffectsController.ApplyEffect(words[1]); break;
+            case "finish": if (Find<SkateScript>() != null) EffectsController.FinishEffect(words[1]); break;
             case "coin":
                 var skate = Find<SkateScript>();
                 if (skate != null) skate.PlaySkateCoinAnimation(skate.transform.position);

@@ -172,6 +172,7 @@ public class JobTests
         Assert.True(board.transform.position.y > 2);
         Assert.True(World.Until(() => board.skatePhysics is CustomSkatePhysics, 40));
         Assert.Equal(0f, board.transform.position.y);
+        Assert.True(board.isAlive);
         Assert.True(Camera.main.GetComponent<Animator>().parameters["jumpTrigger"]);
         World.Tap(240, 300);
         World.Tap(240, 300);
@@ -190,6 +191,7 @@ public class JobTests
         Assert.IsType<physicsJumpState>(board.skatePhysics);
         Assert.True(World.Until(() => board.skatePhysics is CustomSkatePhysics, 60));
         Assert.Equal(0f, board.transform.position.y);
+        Assert.True(board.isAlive);
     }
 
     [Fact]
@@ -218,10 +220,11 @@ public class JobTests
     public void J11_ACrashAtRidingSpeedBreaksTheBodyJointAndTheRiderDies()
     {
         var board = World.Ride();
-        board.Stats.stats.speed = 100;
-        board.transform.position = new Vector3(0, 0, 390);
-        Assert.True(World.Until(() => !board.isAlive, 30));
+        Assert.True(World.Until(() => !board.isAlive, 600));
         Assert.True(!board.HumanBodyJoint);
+        World.Frames(20);
+        Assert.InRange(board.transform.position.z, 390, 399);
+        Assert.Equal(0f, board.transform.position.y);
         Vector3 camera = board.cam.position;
         board.transform.position = new Vector3(5, 0, 300);
         Input.SetMouse(true, new Vector2(400, 300));

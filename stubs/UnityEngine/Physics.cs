@@ -144,12 +144,12 @@ namespace UnityEngine
             var boxes = All<BoxCollider>().Where(b => !b.isTrigger).ToList();
             foreach (var body in All<Rigidbody>())
             {
-                Vector3 speed = body.Move(dt);
+                Vector3 before = body.position, speed = body.Move(dt);
                 var own = body.GetComponent<BoxCollider>();
                 if (own == null || own.isTrigger) continue;
                 foreach (var other in boxes)
                 {
-                    if (other.gameObject == body.gameObject || !Overlap(own, other, out Vector3 normal, out float depth)) continue;
+                    if (other.gameObject == body.gameObject || !Overlap(own, other, body.position - before, out Vector3 normal, out float depth)) continue;
                     found.Add((own, other));
                     if (!body.isKinematic)
                     {
@@ -176,17 +176,21 @@ namespace UnityEngine
             EngineHost.SendTo(other.gameObject, message, new Collision { collider = body, contacts = Points(-1) });
         }
 
-        // Boxes that overlap or touch; normal points from other toward body along the axis of least overlap.
-        static bool Overlap(BoxCollider body, BoxCollider other, out Vector3 normal, out float depth)
+        // Boxes that overlap or touch; normal points from other toward body along the axis of least overlap among
+        // those on which body was clear of other before it moved, from the side it was on; if none, among all.
+        static bool Overlap(BoxCollider body, BoxCollider other, Vector3 moved, out Vector3 normal, out float depth)
         {
             normal = Vector3.zero;
             depth = float.MaxValue;
+            bool anyClear = false;
             for (int axis = 0; axis < 3; axis++)
             {
                 float intoMin = Get(body.Max, axis) - Get(other.Min, axis), intoMax = Get(other.Max, axis) - Get(body.Min, axis);
                 if (intoMin < -Touch || intoMax < -Touch) return false;
-                float d = Math.Min(intoMin, intoMax);
-                if (d < depth) { depth = d; normal = Axis(axis, intoMin < intoMax ? -1 : 1); }
+                float m = Get(moved, axis);
+                bool clear = intoMin - m < 0 || intoMax + m < 0, below = clear ? intoMin - m < 0 : intoMin < intoMax;
+                float d = below ? intoMin : intoMax;
+                if (clear && !anyClear || clear == anyClear && d < depth) { depth = d; normal = Axis(axis, below ? -1 : 1); anyClear |= clear; }
             }
             depth = Math.Max(0, depth);
             return true;
