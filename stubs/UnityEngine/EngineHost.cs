@@ -192,11 +192,7 @@ namespace UnityEngine
                 return;
             }
             var go = (GameObject)obj;
-            foreach (var comp in go.components.ToList())
-            {
-                if (comp.awoken) Call(comp, "OnDestroy");
-                comp.destroyed = true;
-            }
+            foreach (var comp in go.components.ToList()) DestroyNow(comp);
             go.destroyed = true;
             foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
             if (go.transform.parent != null && !go.transform.parent.destroyed) go.transform.parent.children.Remove(go.transform);

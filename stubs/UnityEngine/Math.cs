@@ -84,9 +84,12 @@ namespace UnityEngine
         static Vector3 Turn(Vector3 from, Vector3 to, float radians)
         {
             Vector3 axis = Cross(from, to);
-            if (axis.magnitude < 1e-6f) axis = Cross(from, Math.Abs(from.x) < 0.9f ? right : up);
+            if (axis.magnitude < 1e-6f) axis = Perpendicular(from);
             return new Vector3(N.Vector3.Transform(from.Num, N.Quaternion.CreateFromAxisAngle(axis.normalized.Num, radians)));
         }
+
+        // A unit vector at right angles to unit vector v.
+        internal static Vector3 Perpendicular(Vector3 v) { return Cross(v, Math.Abs(v.x) < 0.9f ? right : up).normalized; }
 
         public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
     }
@@ -134,7 +137,7 @@ namespace UnityEngine
             float d = Vector3.Dot(f, t);
             if (d < -0.999999f)
             {
-                Vector3 axis = Vector3.Cross(f, Math.Abs(f.x) < 0.9f ? Vector3.right : Vector3.up).normalized;
+                Vector3 axis = Vector3.Perpendicular(f);
                 return new Quaternion(axis.x, axis.y, axis.z, 0);
             }
             Vector3 c = Vector3.Cross(f, t);

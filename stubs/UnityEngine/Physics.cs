@@ -67,10 +67,8 @@ namespace UnityEngine
                 : mode == ForceMode.Impulse ? force / mass : force;
         }
 
-        // Returns the speed of the step's move.
-        internal Vector3 Move(float dt)
+        internal void Move(float dt)
         {
-            Vector3 before = position;
             if (targetRotation.HasValue) rotation = targetRotation.Value;
             if (targetPosition.HasValue) position = targetPosition.Value;
             else if (!isKinematic)
@@ -80,7 +78,6 @@ namespace UnityEngine
             }
             targetPosition = null;
             targetRotation = null;
-            return (position - before) / dt;
         }
     }
 
@@ -144,7 +141,9 @@ namespace UnityEngine
             var boxes = All<BoxCollider>().Where(b => !b.isTrigger).ToList();
             foreach (var body in All<Rigidbody>())
             {
-                Vector3 before = body.position, speed = body.Move(dt);
+                Vector3 before = body.position;
+                body.Move(dt);
+                Vector3 speed = (body.position - before) / dt;
                 var own = body.GetComponent<BoxCollider>();
                 if (own == null || own.isTrigger) continue;
                 foreach (var other in boxes)
