@@ -62,8 +62,8 @@ public class BaseStats : MonoBehaviour {
   }
   /// <summary>
   /// parent is set before the veto check and WillApply, so both can reach parent.stats. Instant
-  /// effects call Finished at once and are never stored. Re-adding the same instance raises
-  /// EffectCount instead of listing it twice.
+  /// effects call Finished at once and are never stored. The first add sets EffectCount to 1, and
+  /// re-adding the same instance raises it instead of listing it twice.
   /// </summary>
   public void AddEffect(BaseEffect effect){
     effect.parent = this;
@@ -75,6 +75,7 @@ public class BaseStats : MonoBehaviour {
           effect.EffectCount++;
         }else{
 
+          effect.EffectCount = 1;
           EffectList.Add(effect);
         }
       }else{

@@ -24,6 +24,8 @@ public class BuySkatePopup : MonoBehaviour {
     menuPanel.SetActive(true);
     menuPanel.GetComponent<Animation>().Play();
     this.isVisible = true;
+    // A countdown left from an earlier Hide ends here, so it cannot clear isVisible while shown.
+    dtHidding = 101;
   }
 
   public void HidePressed()

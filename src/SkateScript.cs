@@ -98,7 +98,7 @@ public class SkateScript : MonoBehaviour {
         touchObjects = new Dictionary<int, GameObject>();
         // Starting past the jump window keeps the first lift of the session from counting as a
         // jump.
-        timeFirstFinger = maxTimeForJump + 1;
+        timeFirstFinger = -(maxTimeForJump + 1);
         prevDirection = Vector3.zero;
         initSkatePhysics();
     }
@@ -269,10 +269,10 @@ public class SkateScript : MonoBehaviour {
                 // 10.0 followed by one at 10.3 jumps.
                 if(maxTimeForJump >= Time.time - timeFirstFinger && minTimeForJump <= Time.time - timeFirstFinger) {
                     skatePhysics.Jump();
-                    // Setting the timer to maxTimeForJump + 1 puts the elapsed time past the
-                    // window for the next frames, so a third quick lift cannot chain another jump
+                    // Setting the timer to -(maxTimeForJump + 1) puts the elapsed time past the
+                    // window for every later lift, so a third quick lift cannot chain another jump
                     // at once.
-                    timeFirstFinger = maxTimeForJump + 1;
+                    timeFirstFinger = -(maxTimeForJump + 1);
                 } else {
                     timeFirstFinger = Time.time;
                 }

@@ -5,7 +5,8 @@ using System;
 using Random = UnityEngine.Random;
 /// <summary>
 /// Steers a rigidbody board from touches and keeps the camera at a fixed offset from it. Input runs
-/// in FixedUpdate, and the camera is moved in both Update and FixedUpdate.
+/// in Update, once a frame, so each touch phase is seen once; the camera is moved in both Update
+/// and FixedUpdate.
 /// </summary>
 public class SkateScript1: MonoBehaviour {
 
@@ -48,13 +49,14 @@ public class SkateScript1: MonoBehaviour {
         touchObjects = new Dictionary<int, GameObject>();
         touchRoads = new Dictionary<int, Vector3>();
         touchObjDirect = new List<GameObject>();
-        // This pushes the first lift outside the jump window. With max 0.5 it is 1.5, so a lift at
-        // Time.time 0.2 gives -1.3, which is not above min 0, so no jump happens.
-        timeFirstFinger = maxTimeForJump + 1;
+        // This pushes the first lift outside the jump window. With max 0.5 it is -1.5, so a lift at
+        // Time.time 0.2 gives 1.7, which is above max 0.5, so no jump happens.
+        timeFirstFinger = -(maxTimeForJump + 1);
     }
 
     void Update () {
 		moveCam ();
+		inputControl ();
 	}
 	private void moveCam() {
 		if (cam) 
@@ -118,21 +120,22 @@ public class SkateScript1: MonoBehaviour {
                     {
                         
                         Jump();
-                        timeFirstFinger = maxTimeForJump + 1;
+                        timeFirstFinger = -(maxTimeForJump + 1);
                     }
                     else
                     {
                         timeFirstFinger = Time.time;
                     }
-                    // This leaves the whole touch loop, so later touches are skipped this step.
-                    break;
+                    // This goes on to the next touch, so another finger that lifts in the same frame
+                    // is seen too.
+                    continue;
                 }
                 Vector3 roadPos;
                 if (touchRoads.TryGetValue(fingerId, out roadPos))
                 {
                     touchRoads.Remove(fingerId);
                     isBreakTouch = true;
-                    break;
+                    continue;
                 }
             }
             if (isBreakTouch)
@@ -162,7 +165,7 @@ public class SkateScript1: MonoBehaviour {
 			if (touch.phase == TouchPhase.Stationary || touch.phase == TouchPhase.Moved) 
 			{
                 // After a collision, steering waits 0.2 s. The wait drains once per held touch per
-                // step, so two fingers clear it twice as fast.
+                // frame, so two fingers clear it twice as fast.
                 if (stun>0)
                 {
                     stun-=Time.deltaTime;
@@ -204,7 +207,7 @@ public class SkateScript1: MonoBehaviour {
                         // camera. It moves opposite to a 10*fixedDeltaTime share of the
                         // finger-to-marker offset. At 0.02 s a finger 1 unit right lowers
                         // xDopCamOffset by 0.2.
-                        if (mn == mouseFinder && touchObjDirect.Count > 1) {
+                        if (mn == mouseFinder && touchObjDirect.Count > 1 && isClick) {
                             offsetForCamStab =  mousePoint-touchObjPos +currentPos;
                             newPos = new Vector3(offsetForCamStab.x, offsetForCamStab.y, offsetForCamStab.z);
                             oldPos = Vector3.Lerp(currentPos, newPos, Time.fixedDeltaTime*10);
@@ -219,7 +222,7 @@ public class SkateScript1: MonoBehaviour {
                                 xDopCamOffset = -0.7f;
                             }
 
-                            // The +0.05 per step pulls z back toward its 0 cap when no drag
+                            // The +0.05 per frame pulls z back toward its 0 cap when no drag
                             // opposes it.
                             var temp = zDopCamOffset - (oldPos.z - currentPos.z)+0.05f;
                             if (temp < -0.5f)
@@ -232,9 +235,9 @@ public class SkateScript1: MonoBehaviour {
                             }
                             zDopCamOffset = temp;
                         }
-						// The farthest marker, when its ray hits a collider, sets the point the
-						// board turns toward.
-						if (mn == pointFinger && isRay) {
+						// The farthest marker, when its ray hits a collider and the board's plane,
+						// sets the point the board turns toward.
+						if (mn == pointFinger && isRay && isClick) {
 							endPos = mousePoint;
 							isMainTouchDirectExist = true;
 						}
@@ -285,7 +288,7 @@ public class SkateScript1: MonoBehaviour {
 				}
 			}
 		}
-		// Turns only the yaw toward endPos, keeping pitch and roll. Each step covers
+		// Turns only the yaw toward endPos, keeping pitch and roll. Each frame covers
 		// 6*fixedDeltaTime of the turn, which is 0.12 at 0.02 s.
 		if (isMainTouchDirectExist && pointFinger < touchObjDirect.Count) {
 			GameObject touchObj = touchObjDirect [pointFinger];
@@ -405,7 +408,6 @@ public class SkateScript1: MonoBehaviour {
 	}
 	public void FixedUpdate () {
 		moveCam ();
-		inputControl ();
 	}
     public void OnGUI()
     {

@@ -72,7 +72,7 @@ public class SkateScript2 : MonoBehaviour
         Skate.GetComponent<Rigidbody>().centerOfMass = MassPointVect;
         touchObjects = new Dictionary<int, GameObject>();
         touchObjDirect = new List<GameObject>();
-        timeFirstFinger = maxTimeForJump + 1;
+        timeFirstFinger = -(maxTimeForJump + 1);
     }
 
     void Update()
@@ -150,7 +150,7 @@ public class SkateScript2 : MonoBehaviour
                 if (maxTimeForJump >= (Time.time - timeFirstFinger) && minTimeForJump <= (Time.time - timeFirstFinger))
                 {
                     Jump();
-                    timeFirstFinger = maxTimeForJump + 1;
+                    timeFirstFinger = -(maxTimeForJump + 1);
                 }
                 else
                 {
@@ -215,7 +215,7 @@ public class SkateScript2 : MonoBehaviour
                         direction = new Vector3((touchObj.transform.position - Skate.position).x, 0, (touchObj.transform.position - Skate.position).z).normalized;
                         start = Quaternion.FromToRotation(ffw, direction);
                         gh++;
-                        if (mn == mouseFinder && touchObjDirect.Count > 1)
+                        if (mn == mouseFinder && touchObjDirect.Count > 1 && isClick)
                         {
                             offsetForCamStab = mousePoint - touchObjPos + currentPos;
                             newPos = new Vector3(offsetForCamStab.x, offsetForCamStab.y, offsetForCamStab.z);
@@ -249,7 +249,7 @@ public class SkateScript2 : MonoBehaviour
 
                             dopCamOffset.z = temp;
                         }
-                        if (mn == pointFinger && isRay)
+                        if (mn == pointFinger && isRay && isClick)
                         {
                             endPos = mousePoint;
                             isMainTouchDirectExist = true;

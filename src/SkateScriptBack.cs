@@ -53,13 +53,14 @@ public class SkateScriptBack : MonoBehaviour {
 	touchRoads = new Dictionary<int, Vector3>();
     touchObjDirect = new List<GameObject>();
 
-    // Puts the last-release time ahead of the clock, so the first release right after start gives
-    // a negative gap and cannot jump.
-    timeFirstFinger = maxTimeForJump + 1;
+    // Puts the last-release time before the clock's start by more than the window, so the first
+    // release cannot jump.
+    timeFirstFinger = -(maxTimeForJump + 1);
   }
 
   void Update () {
     moveCam();
+    inputControl();
   }
 
   /// <summary>
@@ -105,7 +106,7 @@ public class SkateScriptBack : MonoBehaviour {
 	  var pl = new Plane(pNormal, plPoint);
 
 	  float rayDistance;
-	  pl.Raycast(ray, out rayDistance);
+	  bool onPlane = pl.Raycast(ray, out rayDistance);
 	  Vector3 rayPoint = ray.GetPoint(rayDistance);
 
 	  if(touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled){
@@ -119,7 +120,7 @@ public class SkateScriptBack : MonoBehaviour {
 		  // after the previous release. Otherwise it starts a new timing window.
 		  if(maxTimeForJump >= (Time.time - timeFirstFinger) && minTimeForJump < (Time.time - timeFirstFinger)){
 			Jump();
-			timeFirstFinger = maxTimeForJump + 1;
+			timeFirstFinger = -(maxTimeForJump + 1);
 
 		  }else{
 			timeFirstFinger = Time.time;
@@ -137,7 +138,10 @@ public class SkateScriptBack : MonoBehaviour {
 
 
 	  // Among the foot markers, stopgo becomes the one nearest the camera and turnGo the farthest.
-	  // Index 0 only serves as the starting candidate.
+	  // Index 0 only serves as the starting candidate, and both are picked again for each touch, from
+	  // the markers left after earlier touches' lifts.
+	  stopgo = 0;
+	  turnGo = 0;
 	  for (int i = 1; i < touchObjDirect.Count; i++){
 		if((touchObjDirect[stopgo].transform.position - cam.position).magnitude
 		  > (touchObjDirect[i].transform.position - cam.position).magnitude){
@@ -157,7 +161,7 @@ public class SkateScriptBack : MonoBehaviour {
 		  pl.Raycast(ray, out rayDistance);
 
 		  // Pushes the board against the finger's drag since the last frame, capped at length 1.
-		  // At the default 0.02 s step, the largest change is 3000 * 0.02 = 60 units/s per step.
+		  // At the default 0.02 s step, the largest change is 3000 * 0.02 = 60 units/s per frame.
 		  Vector3 lastPos = touchRoads[touch.fingerId] - rayPoint;
 		  if(lastPos.magnitude > 1)
 			lastPos.Normalize();
@@ -185,7 +189,7 @@ public class SkateScriptBack : MonoBehaviour {
 		  // Dragging the near foot marker shifts only the camera's extra offset, eased by
 		  // fixedDeltaTime * 10 (0.2 at a 0.02 s step). The x offset is clamped to ±0.7 and z to
 		  // [-0.5, 0]. forwardPos is reused below as the origin for turning.
-		  if(fingNumber == stopgo && touchObjDirect.Count > 1){
+		  if(fingNumber == stopgo && touchObjDirect.Count > 1 && onPlane){
 			Vector3 nextPos = rayPoint - oldTouchObjPos + oldSkatePos;
 			forwardPos = new Vector3(nextPos.x, oldSkatePos.y ,nextPos.z);
 
@@ -210,8 +214,8 @@ public class SkateScriptBack : MonoBehaviour {
 
 		  }
 
-		  // The far foot marker steers only when its ray hit a collider.
-		  if(fingNumber == turnGo && raycast){
+		  // The far foot marker steers only when its ray hit a collider and the board's plane.
+		  if(fingNumber == turnGo && raycast && onPlane){
 			needToTurn = true;
 			StopPoint = rayPoint;
 		  }
@@ -274,7 +278,7 @@ public class SkateScriptBack : MonoBehaviour {
 
 	  this.oldRot = looked;
 
-	  // Eases toward the target at fixedDeltaTime * 6, which is 0.12 of the way per 0.02 s step.
+	  // Eases toward the target at fixedDeltaTime * 6, which is 0.12 of the way per frame.
 	  looked = Quaternion.Lerp(Skate.rotation, Skate.rotation * looked, Time.fixedDeltaTime  * 6);
 
 	  Quaternion lastR = Quaternion.Euler(Skate.rotation.eulerAngles.x, looked.eulerAngles.y ,Skate.rotation.eulerAngles.z);
@@ -369,7 +373,6 @@ public class SkateScriptBack : MonoBehaviour {
 
   public void  FixedUpdate () {
 	moveCam();
-	inputControl();
 
     // While a foot is down on the ground, the board is moved down by (speed * 15 + 600) * dt each
     // step. At rest and a 0.02 s step that is 600 * 0.02 = 12.

@@ -166,6 +166,9 @@ public class JobTests
     public void J8_SpaceOrTwoQuickLiftsJumpAndTheBoardLandsAtGroundHeight()
     {
         var board = World.Ride();
+        World.Until(() => Time.time >= 1.6f, 100);
+        World.Tap(240, 300);
+        Assert.IsType<CustomSkatePhysics>(board.skatePhysics);
         World.Key();
         Assert.IsType<physicsJumpState>(board.skatePhysics);
         World.Frames(15);
@@ -247,6 +250,9 @@ public class JobTests
         Assert.Equal(speed * 0.4f, stats.speed, 3);
         var camera = Camera.main.GetComponent<Animator>();
         EffectsController.ApplyEffect(EffectFabric.LongSlowEffect);
+        Assert.True(camera.parameters["badRoad"]);
+        EffectsController.ApplyEffect(EffectFabric.LongSlowEffect);
+        EffectsController.FinishEffect(EffectFabric.LongSlowEffect);
         Assert.True(camera.parameters["badRoad"]);
         EffectsController.FinishEffect(EffectFabric.LongSlowEffect);
         Assert.False(camera.parameters["badRoad"]);
