@@ -73,7 +73,7 @@ public class OlderControllerTests
     }
 
     [Fact]
-    public void SkateScriptBackSteersByTheFarFootWhileTheNearOneLiftsInTheSameFrame()
+    public void SkateScriptBackKeepsTheFarFootWithoutAnErrorWhenTheNearOneLiftsInTheSameFrame()
     {
         Board<SkateScriptBack>();
         TwoFeet();
