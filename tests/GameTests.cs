@@ -5,14 +5,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job, through the game's scripts in the host's scenes. With Basic selected the cards
+/// <summary>The game played through its scripts in the host's scenes. With Basic selected the cards
 /// start at x −170, 77, 325 and 572 and are 247 wide, from y 200.</summary>
-public class JobTests
+public class GameTests
 {
     static SkateMenuView View(SkateListMenuController list, int index) { return list.skateViews[index].GetComponent<SkateMenuView>(); }
 
     [Fact]
-    public void J1_TheShopShowsTheTotalsAndACardPerBoardScrolledToTheSelectedOne()
+    public void TheShopShowsTheTotalsAndACardPerBoardScrolledToTheSelectedOne()
     {
         var list = World.Menu(money: 250, best: 20);
         Assert.Equal("250", World.Find<TotalMoneyText>().GetComponent<Text>().text);
@@ -37,7 +37,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_TappingAnOwnedBoardSelectsItAndTheNextStartRestoresIt()
+    public void TappingAnOwnedBoardSelectsItAndTheNextStartRestoresIt()
     {
         World.Saved(selected: "ChristmasSkate2016");
         StaticDataStore.SavePurchasedSkate("ChristmasSkate2016");
@@ -54,7 +54,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_TappingABuyableBoardOpensThePopupAndTapsWaitUntilItHasClosed()
+    public void TappingABuyableBoardOpensThePopupAndTapsWaitUntilItHasClosed()
     {
         World.Menu(best: 1000);
         var popup = World.Find<BuySkatePopup>();
@@ -76,7 +76,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_BuyingSpendsThePriceOwnsSelectsAndAnnouncesTheBoard()
+    public void BuyingSpendsThePriceOwnsSelectsAndAnnouncesTheBoard()
     {
         var list = World.Menu(money: 150);
         World.Tap(40, 380);
@@ -92,7 +92,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_PlayShowsTheLoadingPanelAndStartsTheSelectedBoardAtTheStartPoint()
+    public void PlayShowsTheLoadingPanelAndStartsTheSelectedBoardAtTheStartPoint()
     {
         World.Menu();
         var menu = World.Find<MenuManager>();
@@ -106,7 +106,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_TheTutorialPausesUntilTwoFingersAndAgainPastZ200UntilTheyLift()
+    public void TheTutorialPausesUntilTwoFingersAndAgainPastZ200UntilTheyLift()
     {
         World.Menu();
         World.Find<MenuManager>().LoadLevel();
@@ -136,7 +136,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_TheBoardPushesItselfTurnsUnderAFootAndSlidesUnderTwoFingers()
+    public void TheBoardPushesItselfTurnsUnderAFootAndSlidesUnderTwoFingers()
     {
         var board = World.Ride();
         float speed = board.Stats.stats.speed;
@@ -163,7 +163,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_SpaceOrTwoQuickLiftsJumpAndTheBoardLandsAtGroundHeight()
+    public void SpaceOrTwoQuickLiftsJumpAndTheBoardLandsAtGroundHeight()
     {
         var board = World.Ride();
         World.Until(() => Time.time >= 1.6f, 100);
@@ -183,7 +183,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_FallingOntoTheRailGrindsAlongItAndDropsAtItsEnd()
+    public void FallingOntoTheRailGrindsAlongItAndDropsAtItsEnd()
     {
         var board = World.Ride();
         board.transform.position = new Vector3(0, 0, 56);
@@ -198,7 +198,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_HittingAnObstacleStunsAndQuartersTheSpeedAndTheGroundGrounds()
+    public void HittingAnObstacleStunsAndQuartersTheSpeedAndTheGroundGrounds()
     {
         var board = World.Ride();
         board.skatePhysics.isGrounded = false;
@@ -220,7 +220,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_ACrashAtRidingSpeedBreaksTheBodyJointAndTheRiderDies()
+    public void ACrashAtRidingSpeedBreaksTheBodyJointAndTheRiderDies()
     {
         var board = World.Ride();
         Assert.True(World.Until(() => !board.isAlive, 600));
@@ -237,7 +237,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_EachEffectNameActsOnTheRidersStats()
+    public void EachEffectNameActsOnTheRidersStats()
     {
         var board = World.Ride();
         var stats = board.Stats.stats;
@@ -271,7 +271,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_ACoinBurstIsPlacedAtTheBoard()
+    public void ACoinBurstIsPlacedAtTheBoard()
     {
         var board = World.Ride();
         board.PlaySkateCoinAnimation(new Vector3(3, 1, 20));
@@ -281,7 +281,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_MoneyScoreSelectionPurchasesSoundAndRoundsSurviveARestart()
+    public void MoneyScoreSelectionPurchasesSoundAndRoundsSurviveARestart()
     {
         string prefs = Path.GetTempFileName();
         File.WriteAllText(prefs, "TotalMoney=500\nBestScore=1200\nSoundDisabled=1\nTotalRoundNum=3\n");
@@ -315,7 +315,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_OneLightIsLitAndTheNextTakesOverEveryTimeForLight()
+    public void OneLightIsLitAndTheNextTakesOverEveryTimeForLight()
     {
         World.Ride();
         var lights = World.Find<flasherScript>().lights;
