@@ -32,8 +32,8 @@ public class SkateDashEffect : BaseEffect {
 	//NONcollide with other Effects
 	public override bool shouldAddEffect(BaseEffect newEffect){
 		// Only the names "LongSlow" and "SlowEffect" are rejected; every other effect is allowed.
-		if (newEffect.name.Equals ("LongSlow") 
-			|| newEffect.name.Equals ("SlowEffect")) {
+		if (newEffect.name.Equals (EffectFabric.LongSlowEffect) 
+			|| newEffect.name.Equals (EffectFabric.SlowEffect)) {
 				return false;
 		}	
 		return true;

@@ -143,7 +143,7 @@ public class SkateScript : MonoBehaviour {
 
     protected void abilityActive() {
         Debug.Log("ABILITY!!!!");
-        EffectsController.ApplyEffect("SkateDashEffect");
+        EffectsController.ApplyEffect(EffectFabric.SkateDashEffect);
         Stats.stats.energy = 0;
     }
 

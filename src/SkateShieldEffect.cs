@@ -42,8 +42,8 @@ public class SkateShieldEffect : BaseEffect {
 	//NONcollide with other Effects
 	public override bool shouldAddEffect(BaseEffect newEffect){
 		// Slow effects are refused while the shield is active.
-		if (newEffect.name.Equals ("LongSlow") 
-		    || newEffect.name.Equals ("SlowEffect")) {
+		if (newEffect.name.Equals (EffectFabric.LongSlowEffect) 
+		    || newEffect.name.Equals (EffectFabric.SlowEffect)) {
 			return false;
 		}	
 		return true;
