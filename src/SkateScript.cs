@@ -204,14 +204,11 @@ public class SkateScript : MonoBehaviour {
         // Physics.Raycast fills hit separately from the plane hit. Callers use hit for colliders
         // and tags, and the return value for the plane point.
         Quaternion raySourceRotation = Quaternion.Euler(-15, 0, 0);
-        Vector3 planeNormal = Vector3.up;
-        planeNormal = raySourceRotation * planeNormal;
-        Vector3 centerV = center;
-        Plane plane = new Plane(planeNormal, centerV);
+        Vector3 planeNormal = raySourceRotation * Vector3.up;
+        Plane plane = new Plane(planeNormal, center);
         float dist;
-        bool ok = plane.Raycast(ray, out dist);
-        Vector3 posToGo = ray.GetPoint(dist);
-        return posToGo;
+        plane.Raycast(ray, out dist);
+        return ray.GetPoint(dist);
     }
 
     void inputControl() {
@@ -292,9 +289,6 @@ public class SkateScript : MonoBehaviour {
             }
         }
 
-        Vector3 aPosForTouch = Vector3.zero;
-        Vector3 bPosForTouch = Vector3.zero;
-
         if(touchCount == 0) {
             wasTwoTouches = false;
         }
@@ -322,12 +316,6 @@ public class SkateScript : MonoBehaviour {
             if(!shouldCheckPlaceForLeg) {
                 isHited = true;
             }
-            if(i == 0 && isHited) {
-                aPosForTouch = posToGo;
-            }
-            if(i == 1 && isHited) {
-                bPosForTouch = posToGo;
-            }
 
             // New markers are created on the first frame of a touch and for any finger without a
             // marker. The second case restores markers cleared by the multi-lift reset above.
@@ -336,9 +324,7 @@ public class SkateScript : MonoBehaviour {
                 if(isHited) {
                     if(!shouldCheckPlaceForLeg || hit.collider.tag == "PlaceForLeg") {
                         if(!touchObjects.ContainsKey(touch.fingerId)) {
-                            GameObject val;
-                            touchObjects.TryGetValue(touch.fingerId, out val);
-                            val = (GameObject)Instantiate(touchPref);
+                            GameObject val = Instantiate(touchPref);
                             TouchObj touchObj = val.GetComponent<TouchObj>();
                             val.transform.rotation = Quaternion.identity;
                             val.transform.parent = touchesPlane.transform;
@@ -438,29 +424,26 @@ public class SkateScript : MonoBehaviour {
         }
 
         if(touchObjects.Count > 0) {
-            Vector3 direction2 = bTouch - aTouch;
-            // The do/while(false) only serves as a breakable block. It restores the missing second
-            // foot from the last two-finger stance when one finger remains.
-            do {
-                if(wasTwoTouches && touchObjects.Count == 1) {
-                    if(fingerId == twoTouchesLeg1TouchId) {
-                        bTouch = twoTouchesLeg2 + Skate.position;
-                    } else {
-                        bTouch = twoTouchesLeg1 + Skate.position;
-                    }
-                    prevTouch1 = getBackLegPos(bTouch, aTouch);
-                    prevTouch2 = getBackLegPos(aTouch, bTouch);
-                    direction2 = bTouch - aTouch;
-                    break;
+            Vector3 touchDirection = bTouch - aTouch;
+            // Restores the missing second foot from the last two-finger stance when one finger
+            // remains.
+            if(wasTwoTouches && touchObjects.Count == 1) {
+                if(fingerId == twoTouchesLeg1TouchId) {
+                    bTouch = twoTouchesLeg2 + Skate.position;
+                } else {
+                    bTouch = twoTouchesLeg1 + Skate.position;
                 }
-            } while(false);
+                prevTouch1 = getBackLegPos(bTouch, aTouch);
+                prevTouch2 = getBackLegPos(aTouch, bTouch);
+                touchDirection = bTouch - aTouch;
+            }
 
             // Both vectors are flattened to the ground plane so the rotation is a pure yaw. A zero
             // vector makes FromToRotation give identity.
             prevDirection = prevTouch2 - prevTouch1;
             prevDirection.y = 0;
-            direction2.y = 0;
-            Quaternion newQuaternion = Quaternion.FromToRotation(prevDirection, direction2);
+            touchDirection.y = 0;
+            Quaternion newQuaternion = Quaternion.FromToRotation(prevDirection, touchDirection);
             // The Slerp factor deltaTime*12 eases toward the target rotation. At a 0.02 s fixed
             // step, each step covers 24% of the gap.
             skatePhysics.Rotate(Quaternion.Slerp(Skate.GetComponent<Rigidbody>().rotation, Skate.GetComponent<Rigidbody>().rotation * newQuaternion, Time.deltaTime * 12));
@@ -554,13 +537,13 @@ public class SkateScript : MonoBehaviour {
     }
 
     public BaseSkatePhysics setPhysicsState(string physicsState) {
-        var prevType = skatePhysics;
+        var prevState = skatePhysics;
         // physicsState has to be an assembly-qualified or same-assembly type name deriving from
         // BaseSkatePhysics. The new component is wired up before the old one is destroyed.
         skatePhysics = (BaseSkatePhysics)Skate.gameObject.AddComponent(Type.GetType(physicsState));
         skatePhysics.Skate = Skate;
         skatePhysics.skateModel = skateModel;
-        Destroy(prevType);
+        Destroy(prevState);
         return skatePhysics;
     }
 
