@@ -21,10 +21,9 @@ public class CustomSkatePhysics : BaseSkatePhysics {
 			}
 		}
 
-		Vector3 RotatedV = skateScript.velocity;
 		Vector3 newVelocityDirection;
 
-		if (Vector3.Dot(RotatedV, Skate.forward) < 0)
+		if (Vector3.Dot(skateScript.velocity, Skate.forward) < 0)
 		{
 			newVelocityDirection = Skate.forward * -1;
 		}

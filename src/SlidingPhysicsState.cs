@@ -30,11 +30,11 @@ public class SlidingPhysicsState : BaseSkatePhysics {
 		if(isBottomPosSet){
 			if(skateScript.transform.position.y > BottomPos.y){
 				// Descends at 80 units/s and is clamped so it never goes below BottomPos.
-				var ff = Vector3.down * 80f * Time.deltaTime;
-				if((skateScript.transform.position + ff).y < BottomPos.y){
-					ff = new Vector3(0f, BottomPos.y - skateScript.transform.position.y, 0f);
+				var descent = Vector3.down * 80f * Time.deltaTime;
+				if((skateScript.transform.position + descent).y < BottomPos.y){
+					descent = new Vector3(0f, BottomPos.y - skateScript.transform.position.y, 0f);
 				}
-				newPos += ff;
+				newPos += descent;
 			}
 		}
 
@@ -70,10 +70,10 @@ public class SlidingPhysicsState : BaseSkatePhysics {
 
 	public bool CheckSliderCollide(Vector3 pos1, Vector3 pos2)
 	{
-		Vector3 viar = pos2 -pos1;
-		var ray = new Ray(pos1, viar); //создаем луч
+		Vector3 span = pos2 -pos1;
+		var ray = new Ray(pos1, span); //создаем луч
 		
-		RaycastHit[] hits = Physics.RaycastAll(ray, viar.magnitude);  //отправляем луч в новом направлении от позиции
+		RaycastHit[] hits = Physics.RaycastAll(ray, span.magnitude);  //отправляем луч в новом направлении от позиции
 		if (hits.Length > 0)
 		{
 			foreach (RaycastHit hit in hits){

@@ -90,10 +90,8 @@ public class physicsJumpState : BaseSkatePhysics {
 
 		Skate.gameObject.GetComponent<Rigidbody>().MovePosition(newPos);
 		
-		bool sliderCollistion = checkIsAnySlideCollide();
-
 		//предотвращение прохождения 
-		if(sliderCollistion){
+		if(checkIsAnySlideCollide()){
 			// Rails are caught only while falling unless the jump started on the ground, so rising
 			// from a rail does not snap back onto it.
 			if (Vector3.Dot(jumpForce, gravity) > 0 || isJumpStartOnGround){
@@ -117,10 +115,10 @@ public class physicsJumpState : BaseSkatePhysics {
 
 	public bool CheckSliderCollide(Vector3 pos1, Vector3 pos2)
 	{
-		Vector3 viar = pos2 -pos1;
-		var ray = new Ray(pos1, viar); //создаем луч
+		Vector3 span = pos2 -pos1;
+		var ray = new Ray(pos1, span); //создаем луч
 		
-		RaycastHit[] hits = Physics.RaycastAll(ray, viar.magnitude);  //отправляем луч в новом направлении от позиции
+		RaycastHit[] hits = Physics.RaycastAll(ray, span.magnitude);  //отправляем луч в новом направлении от позиции
 		if (hits.Length > 0)
 		{
 			foreach (RaycastHit hit in hits){
