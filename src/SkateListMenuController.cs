@@ -171,7 +171,6 @@ public class SkateListMenuController : MonoBehaviour {
     EventSystem.current.RaycastAll(cursor, objectsHit);
     
     bool found = false;
-    GameObject resGameObj = null;
     GameObject obj = null;
     
     foreach(var go in objectsHit){
@@ -233,8 +232,8 @@ public class SkateListMenuController : MonoBehaviour {
       // The card animation and the analytics event run only after the purchase has been applied.
       skateViews[skateNum].gameObject.GetComponent<UnityEngine.Animation>().Play("BuyCardAnim");
       Dictionary<string, object> customAnalytics = new Dictionary<string, object>();
-      customAnalytics["PurchasedSkateId"] = skates[skateNum].SkateId.ToString();
-      AnalyticsResult result = Analytics.CustomEvent("SkatePurchase", customAnalytics);
+      customAnalytics["PurchasedSkateId"] = skates[skateNum].SkateId;
+      Analytics.CustomEvent("SkatePurchase", customAnalytics);
     }
   }
   
@@ -248,8 +247,7 @@ public class SkateListMenuController : MonoBehaviour {
   public void centerOnSelectedSkate()
   {
     // Maps the index onto the scroll range. With 4 boards, index 2 gives 2 / 3 ≈ 0.667.
-    float nP = selectedSkateNum / (skates.Count - 1f);
-    scrollRect.horizontalNormalizedPosition = nP;
+    scrollRect.horizontalNormalizedPosition = selectedSkateNum / (skates.Count - 1f);
   }
 
 }

@@ -49,7 +49,6 @@ public class SkateMenuView : MonoBehaviour {
   
   public void UpdateBuyButton()
   {
-    bool x = true;
     // Boards whose score requirement is unmet are tinted grey.
     if(!this.model.canBePurchased){
       this.gameObject.GetComponent<Image>().canvasRenderer.SetColor(
@@ -61,7 +60,7 @@ public class SkateMenuView : MonoBehaviour {
 
     priceText.text = generatePriceString();
     // The price button disappears once the board is owned.
-    priceButton.gameObject.SetActive(this.model.isAvailable == x ? false : true);
+    priceButton.gameObject.SetActive(!this.model.isAvailable);
   }
 
   private string generatePriceString()
