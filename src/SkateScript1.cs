@@ -65,17 +65,17 @@ public class SkateScript1: MonoBehaviour {
 		}
 	}
 	private void inputControl() {
-		int mn = 0, gh = 0;
+		int markerIndex = 0;
 		Vector3 oldPos = Skate.position;
 		Vector3 newPos = Skate.position;
 		Vector3 endPos = Vector3.zero;
 		bool isMainTouchDirectExist = false;
 		Vector3 offsetForCamStab = Vector3.zero;
 
-		Vector3 ffw = new Vector3(Skate.forward.x,0,Skate.forward.z);
+		Vector3 flatForward = new Vector3(Skate.forward.x,0,Skate.forward.z);
 
-		direction =  new Vector3 (Skate.position.x, Skate.position.y, Skate.position.z).normalized;
-		start = Quaternion.FromToRotation(ffw, direction);
+		direction =  Skate.position.normalized;
+		start = Quaternion.FromToRotation(flatForward, direction);
 
         int mouseFinder = 0;
         int pointFinger = 0;
@@ -87,16 +87,13 @@ public class SkateScript1: MonoBehaviour {
 			Ray ray = Camera.main.ScreenPointToRay(touch.position);
 			RaycastHit hit;
 			bool isRay = Physics.Raycast (ray, out hit);
-            Vector3 normal2 = Vector3.up.normalized;
-            Vector3 point2 = new Vector3(Skate.position.x, Skate.position.y, Skate.position.z);
-            // Plane
-            Plane plane = new Plane(normal2, point2);
-            float enter2;
-            // Horizontal plane through the board. mousePoint uses enter2 whether or not the ray
+            Plane plane = new Plane(Vector3.up, Skate.position);
+            float enter;
+            // Horizontal plane through the board. mousePoint uses enter whether or not the ray
             // hits it.
-            bool isClick = plane.Raycast(ray, out enter2);
+            bool isClick = plane.Raycast(ray, out enter);
 
-            Vector3 mousePoint = ray.GetPoint(enter2);
+            Vector3 mousePoint = ray.GetPoint(enter);
 
             bool isBreakTouch = false;
 
@@ -176,7 +173,7 @@ public class SkateScript1: MonoBehaviour {
                         Skate.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
                     }
                     if (isGrounded && touchRoads.ContainsKey(touch.fingerId)) {
-                        plane.Raycast(ray, out enter2);
+                        plane.Raycast(ray, out enter);
                         // dist is previous minus current finger point, so the board is pushed
                         // against the finger's motion. It is capped at length 1: with a 0.02 s
                         // step the largest impulse is 60.
@@ -196,20 +193,19 @@ public class SkateScript1: MonoBehaviour {
                     newPos = Skate.position;
                     if (touchObjects.ContainsKey(touch.fingerId))
                     {
-                        mn = touchObjDirect.IndexOf(touchObjects[touch.fingerId]);
-                        GameObject touchObj = touchObjDirect[mn];
+                        markerIndex = touchObjDirect.IndexOf(touchObjects[touch.fingerId]);
+                        GameObject touchObj = touchObjDirect[markerIndex];
                         Vector3 currentPos = Skate.transform.position;
                         Vector3 touchObjPos = touchObj.transform.position;
                         direction = new Vector3((touchObj.transform.position - Skate.position).x, 0, (touchObj.transform.position - Skate.position).z).normalized;
-                        start = Quaternion.FromToRotation(ffw, direction);
-                        gh++;
+                        start = Quaternion.FromToRotation(flatForward, direction);
                         // Only the nearest marker, and only with two or more feet down, shifts the
                         // camera. It moves opposite to a 10*fixedDeltaTime share of the
                         // finger-to-marker offset. At 0.02 s a finger 1 unit right lowers
                         // xDopCamOffset by 0.2.
-                        if (mn == mouseFinder && touchObjDirect.Count > 1 && isClick) {
+                        if (markerIndex == mouseFinder && touchObjDirect.Count > 1 && isClick) {
                             offsetForCamStab =  mousePoint-touchObjPos +currentPos;
-                            newPos = new Vector3(offsetForCamStab.x, offsetForCamStab.y, offsetForCamStab.z);
+                            newPos = offsetForCamStab;
                             oldPos = Vector3.Lerp(currentPos, newPos, Time.fixedDeltaTime*10);
 
                             xDopCamOffset -= oldPos.x - currentPos.x;
@@ -237,7 +233,7 @@ public class SkateScript1: MonoBehaviour {
                         }
 						// The farthest marker, when its ray hits a collider and the board's plane,
 						// sets the point the board turns toward.
-						if (mn == pointFinger && isRay && isClick) {
+						if (markerIndex == pointFinger && isRay && isClick) {
 							endPos = mousePoint;
 							isMainTouchDirectExist = true;
 						}
@@ -253,8 +249,7 @@ public class SkateScript1: MonoBehaviour {
 					if (hit.collider.tag == "PlaceForLeg") {
 						GameObject touchObj;
 						if (!touchObjects.TryGetValue (touch.fingerId, out touchObj)) {
-							touchObj = 
-								(GameObject)Instantiate (touchPref);
+							touchObj = Instantiate (touchPref);
 							touchObj.transform.localRotation = Skate.transform.rotation;
 							touchObj.transform.parent = Skate.transform;
 							touchObj.transform.position = hit.point;
@@ -294,18 +289,18 @@ public class SkateScript1: MonoBehaviour {
 			GameObject touchObj = touchObjDirect [pointFinger];
 			if (touchObj) {
 				direction = new Vector3 ((touchObj.transform.position - Skate.position).x, 0, (touchObj.transform.position - Skate.position).z).normalized;
-				start = Quaternion.FromToRotation(ffw, direction);
-				Vector3 dir2 =new Vector3 ((endPos - newPos).x, 0, (endPos - newPos).z).normalized;
-				Quaternion millingStart2 = Quaternion.FromToRotation (ffw, dir2);
+				start = Quaternion.FromToRotation(flatForward, direction);
+				Vector3 endDirection =new Vector3 ((endPos - newPos).x, 0, (endPos - newPos).z).normalized;
+				Quaternion turn = Quaternion.FromToRotation (flatForward, endDirection);
 
 
 				// Upside down, the turn is inverted.
 				if (Skate.up.y < 0) {
-					millingStart2 = Quaternion.Inverse (millingStart2);
+					turn = Quaternion.Inverse (turn);
 				}
-				millingStart2 *= Quaternion.Inverse (start);
-				millingStart2 = Quaternion.Slerp (Skate.rotation, Skate.rotation*millingStart2, Time.fixedDeltaTime*6);
-				Quaternion rotEnd = Quaternion.Euler (Skate.rotation.eulerAngles.x, millingStart2.eulerAngles.y, Skate.rotation.eulerAngles.z);
+				turn *= Quaternion.Inverse (start);
+				turn = Quaternion.Slerp (Skate.rotation, Skate.rotation*turn, Time.fixedDeltaTime*6);
+				Quaternion rotEnd = Quaternion.Euler (Skate.rotation.eulerAngles.x, turn.eulerAngles.y, Skate.rotation.eulerAngles.z);
 				Skate.GetComponent<Rigidbody> ().MoveRotation (rotEnd);
 			}
 		}
@@ -373,11 +368,11 @@ public class SkateScript1: MonoBehaviour {
             if (touchObjDirect.Count > 0)
             {
                 GameObject touchObjToGo = touchObjDirect[0];
-                Vector3 ffw = new Vector3(Skate.forward.x, 0, Skate.forward.z).normalized;
+                Vector3 flatForward = new Vector3(Skate.forward.x, 0, Skate.forward.z).normalized;
                 if (touchObjToGo)
                 {
                     direction = new Vector3((touchObjToGo.transform.position - Skate.position).x, 0, (touchObjToGo.transform.position - Skate.position).z).normalized;
-                    start = Quaternion.FromToRotation(ffw, direction);
+                    start = Quaternion.FromToRotation(flatForward, direction);
                 }
             }
         }
@@ -392,7 +387,6 @@ public class SkateScript1: MonoBehaviour {
 		List<int> delIndexs = new List<int> ();
 		foreach (int id in touchObjects.Keys) {
 			GameObject touch = touchObjects[id];
-			Vector3 point1 = new Vector3 (Skate.transform.position.x + xCamOffset + xDopCamOffset, Skate.transform.position.y + yCamOffset + yDopCamOffset, Skate.transform.position.z + zCamOffset + zDopCamOffset);
 			Ray ray = new Ray (Camera.main.transform.position, touch.transform.position - Camera.main.transform.position);
 			RaycastHit hit;
 			bool isRay = Physics.Raycast (ray, out hit, (touch.transform.position - Camera.main.transform.position).magnitude + 1);

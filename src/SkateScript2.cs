@@ -111,22 +111,22 @@ public class SkateScript2 : MonoBehaviour
             return;
         }
 
-        int mn = 0, gh = 0;
+        int markerIndex = 0;
         Vector3 oldPos = Skate.position;
         Vector3 newPos = Skate.position;
         Vector3 endPos = Vector3.zero;
         bool isMainTouchDirectExist = false;
         Vector3 offsetForCamStab = Vector3.zero;
 
-        Vector3 ffw = new Vector3(Skate.forward.x, 0, Skate.forward.z);
+        Vector3 flatForward = new Vector3(Skate.forward.x, 0, Skate.forward.z);
 
 
         // This overwrites the flat forward with its world-Z part only. A board facing along X
         // gives a near-zero reference.
-        ffw = Vector3.Project(Skate.forward, Vector3.forward);
+        flatForward = Vector3.Project(Skate.forward, Vector3.forward);
 
-        direction = new Vector3(Skate.position.x, Skate.position.y, Skate.position.z).normalized;
-        start = Quaternion.FromToRotation(ffw, direction);
+        direction = Skate.position.normalized;
+        start = Quaternion.FromToRotation(flatForward, direction);
 
         int mouseFinder = 0;
         int pointFinger = 0;
@@ -164,14 +164,11 @@ public class SkateScript2 : MonoBehaviour
             Ray ray = Camera.main.ScreenPointToRay(touch.position);
             RaycastHit hit;
             bool isRay = Physics.Raycast(ray, out hit);
-            Vector3 normal2 = Vector3.up.normalized;
-            Vector3 point2 = new Vector3(Skate.position.x, Skate.position.y, Skate.position.z);
-            // Plane
-            Plane plane = new Plane(normal2, point2);
-            float enter2;
-            bool isClick = plane.Raycast(ray, out enter2);
+            Plane plane = new Plane(Vector3.up, Skate.position);
+            float enter;
+            bool isClick = plane.Raycast(ray, out enter);
 
-            Vector3 mousePoint = ray.GetPoint(enter2);
+            Vector3 mousePoint = ray.GetPoint(enter);
 
             mouseFinder = 0;
             pointFinger = 0;
@@ -208,22 +205,18 @@ public class SkateScript2 : MonoBehaviour
                     newPos = Skate.position;
                     if (touchObjects.ContainsKey(touch.fingerId))
                     {
-                        mn = touchObjDirect.IndexOf(touchObjects[touch.fingerId]);
-                        GameObject touchObj = touchObjDirect[mn];
+                        markerIndex = touchObjDirect.IndexOf(touchObjects[touch.fingerId]);
+                        GameObject touchObj = touchObjDirect[markerIndex];
                         Vector3 currentPos = Skate.transform.position;
                         Vector3 touchObjPos = touchObj.transform.position;
                         direction = new Vector3((touchObj.transform.position - Skate.position).x, 0, (touchObj.transform.position - Skate.position).z).normalized;
-                        start = Quaternion.FromToRotation(ffw, direction);
-                        gh++;
-                        if (mn == mouseFinder && touchObjDirect.Count > 1 && isClick)
+                        start = Quaternion.FromToRotation(flatForward, direction);
+                        if (markerIndex == mouseFinder && touchObjDirect.Count > 1 && isClick)
                         {
                             offsetForCamStab = mousePoint - touchObjPos + currentPos;
-                            newPos = new Vector3(offsetForCamStab.x, offsetForCamStab.y, offsetForCamStab.z);
+                            newPos = offsetForCamStab;
                             oldPos = Vector3.Lerp(currentPos, newPos, Time.fixedDeltaTime * 10);
 
-                            Vector3 one = Vector3.one;
-                            
-                           
                             dopCamOffset.x -= oldPos.x - currentPos.x;
                             if (dopCamOffset.x > maxDopCamOffset.x)
                             {
@@ -249,7 +242,7 @@ public class SkateScript2 : MonoBehaviour
 
                             dopCamOffset.z = temp;
                         }
-                        if (mn == pointFinger && isRay && isClick)
+                        if (markerIndex == pointFinger && isRay && isClick)
                         {
                             endPos = mousePoint;
                             isMainTouchDirectExist = true;
@@ -272,8 +265,7 @@ public class SkateScript2 : MonoBehaviour
                         GameObject touchObj;
                         if (!touchObjects.TryGetValue(touch.fingerId, out touchObj))
                         {
-                            touchObj =
-                                (GameObject)Instantiate(touchPref);
+                            touchObj = Instantiate(touchPref);
                             touchObj.transform.localRotation = Skate.transform.rotation;
                             // Markers follow skateModel, so they move with the jump animation.
                             touchObj.transform.parent = skateModel.transform;
@@ -307,22 +299,20 @@ public class SkateScript2 : MonoBehaviour
             if (touchObj)
             {
                 direction = new Vector3((touchObj.transform.position - Skate.position).x, 0, (touchObj.transform.position - Skate.position).z).normalized;
-                start = Quaternion.FromToRotation(ffw, direction);
-                Vector3 dir2 = new Vector3((endPos - newPos).x, 0, (endPos - newPos).z).normalized;
-                Quaternion millingStart2 = Quaternion.FromToRotation(ffw, dir2);
+                start = Quaternion.FromToRotation(flatForward, direction);
+                Vector3 endDirection = new Vector3((endPos - newPos).x, 0, (endPos - newPos).z).normalized;
+                Quaternion turn = Quaternion.FromToRotation(flatForward, endDirection);
 
 
                 if (Skate.up.y < 0)
                 {
-                    millingStart2 = Quaternion.Inverse(millingStart2);
+                    turn = Quaternion.Inverse(turn);
                 }
-                millingStart2 *= Quaternion.Inverse(start);
-
-                float localVelMagnitude = Skate.GetComponent<Rigidbody>().velocity.magnitude;
+                turn *= Quaternion.Inverse(start);
 
                 // Turn share per step is 10*fixedDeltaTime, which is 0.2 at 0.02 s.
-                millingStart2 = Quaternion.Slerp(Skate.rotation, Skate.rotation * millingStart2, Time.fixedDeltaTime * 10);
-                Quaternion rotEnd = Quaternion.Euler(Skate.rotation.eulerAngles.x, millingStart2.eulerAngles.y, Skate.rotation.eulerAngles.z);
+                turn = Quaternion.Slerp(Skate.rotation, Skate.rotation * turn, Time.fixedDeltaTime * 10);
+                Quaternion rotEnd = Quaternion.Euler(Skate.rotation.eulerAngles.x, turn.eulerAngles.y, Skate.rotation.eulerAngles.z);
                 Skate.GetComponent<Rigidbody>().MoveRotation(rotEnd);
 
             }
@@ -402,13 +392,13 @@ public class SkateScript2 : MonoBehaviour
             if (touchObjDirect.Count > 0)
             {
                 GameObject touchObjToGo = touchObjDirect[0];
-                Vector3 ffw = new Vector3(Skate.forward.x, 0, Skate.forward.z).normalized;
+                Vector3 flatForward = new Vector3(Skate.forward.x, 0, Skate.forward.z).normalized;
                 if (touchObjToGo)
                 {
                     direction = new Vector3((touchObjToGo.transform.position - Skate.position).x, 0, (touchObjToGo.transform.position - Skate.position).z).normalized;
                     // This replaces the flat direction with its world-Z part, not normalized.
                     direction = Vector3.Project(touchObjToGo.transform.position - Skate.position, Vector3.forward);
-                    start = Quaternion.FromToRotation(ffw, direction);
+                    start = Quaternion.FromToRotation(flatForward, direction);
                 }
             }
         }
@@ -419,7 +409,6 @@ public class SkateScript2 : MonoBehaviour
         foreach (int id in touchObjects.Keys)
         {
             GameObject touch = touchObjects[id];
-            Vector3 point1 = new Vector3(Skate.transform.position.x + xCamOffset + dopCamOffset.x, Skate.transform.position.y + yCamOffset + dopCamOffset.y, Skate.transform.position.z + zCamOffset + dopCamOffset.z);
             Ray ray = new Ray(Camera.main.transform.position, touch.transform.position - Camera.main.transform.position);
             RaycastHit hit;
             bool isRay = Physics.Raycast(ray, out hit, (touch.transform.position - Camera.main.transform.position).magnitude + 1);

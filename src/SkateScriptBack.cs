@@ -74,7 +74,6 @@ public class SkateScriptBack : MonoBehaviour {
 
   void inputControl(){
 	int fingNumber = 0;
-	int fingNumFound = 0;
 	Vector3 moveVec = this.Skate.position;
 	Vector3 forwardPos = this.Skate.position;
 
@@ -101,9 +100,7 @@ public class SkateScriptBack : MonoBehaviour {
 
 	  // A horizontal plane at the board's height. rayPoint is where the touch meets that plane, so
 	  // every drag is measured at board level.
-	  var pNormal = Vector3.up.normalized;
-	  var plPoint = new Vector3(Skate.position.x,Skate.position.y,Skate.position.z);
-	  var pl = new Plane(pNormal, plPoint);
+	  var pl = new Plane(Vector3.up, Skate.position);
 
 	  float rayDistance;
 	  bool onPlane = pl.Raycast(ray, out rayDistance);
@@ -183,8 +180,6 @@ public class SkateScriptBack : MonoBehaviour {
 		  Vector3 oldSkatePos = Skate.transform.position;
 		  this.direction = new Vector3((touchObj.transform.position - Skate.position).x,0,(touchObj.transform.position - Skate.position).z).normalized;
             this.start = Quaternion.FromToRotation(forw, direction);
-
-		  fingNumFound++;  
 
 		  // Dragging the near foot marker shifts only the camera's extra offset, eased by
 		  // fixedDeltaTime * 10 (0.2 at a 0.02 s step). The x offset is clamped to ±0.7 and z to
@@ -355,7 +350,6 @@ public class SkateScriptBack : MonoBehaviour {
     foreach(var key in touchObjects.Keys){
       GameObject touchObj = touchObjects[key];
 
-      Vector3 plPoint = new Vector3(Skate.transform.position.x + xCamOffset + xDopCamOffset,Skate.transform.position.y + yCamOffset + yDopCamOffset,Skate.transform.position.z + zCamOffset + zDopCamOffset);
       Ray ray = new Ray(Camera.main.transform.position, touchObj.transform.position - Camera.main.transform.position);
       RaycastHit hit;
 
