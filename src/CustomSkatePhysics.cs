@@ -76,7 +76,7 @@ public class CustomSkatePhysics : BaseSkatePhysics {
 				skateScript.shoesContainer.transform.localRotation = Quaternion.Euler(0,180,0);
 			}
 			else{
-				skateScript.shoesContainer.transform.localRotation = Quaternion.Euler(0,0,0);
+				skateScript.shoesContainer.transform.localRotation = Quaternion.identity;
 			}
 			skateScript.shoesContainer.GetComponent<Animation>().Play("SkateAcceleration", PlayMode.StopAll);
 		}

@@ -517,7 +517,7 @@ public class SkateScript : MonoBehaviour {
         inputControl();
         // The model's local rotation is reset every physics step, which undoes any tilt applied
         // elsewhere.
-        skateModel.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        skateModel.transform.localRotation = Quaternion.identity;
     }
 
     void OnCollisionEnter(Collision collision) {

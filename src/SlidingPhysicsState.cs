@@ -24,7 +24,7 @@ public class SlidingPhysicsState : BaseSkatePhysics {
 	{
 		Vector3 prevP = Skate.gameObject.GetComponent<Rigidbody>().position;
 		// Forces the direction to +z while keeping the speed.
-		skateScript.Stats.stats.velocity = skateScript.Stats.stats.velocity.magnitude * new Vector3(0, 0, 1);
+		skateScript.Stats.stats.velocity = skateScript.Stats.stats.velocity.magnitude * Vector3.forward;
 		Vector3 newPos = prevP + skateScript.Stats.stats.velocity * Time.deltaTime;
 
 		if(isBottomPosSet){
