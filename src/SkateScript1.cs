@@ -173,7 +173,6 @@ public class SkateScript1: MonoBehaviour {
                         Skate.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
                     }
                     if (isGrounded && touchRoads.ContainsKey(touch.fingerId)) {
-                        plane.Raycast(ray, out enter);
                         // dist is previous minus current finger point, so the board is pushed
                         // against the finger's motion. It is capped at length 1: with a 0.02 s
                         // step the largest impulse is 60.

@@ -155,8 +155,6 @@ public class SkateScriptBack : MonoBehaviour {
 	  if(touch.phase == TouchPhase.Stationary || touch.phase == TouchPhase.Moved){
 
 		if(isGrounded && touchRoads.ContainsKey(touch.fingerId)){
-		  pl.Raycast(ray, out rayDistance);
-
 		  // Pushes the board against the finger's drag since the last frame, capped at length 1.
 		  // At the default 0.02 s step, the largest change is 3000 * 0.02 = 60 units/s per frame.
 		  Vector3 lastPos = touchRoads[touch.fingerId] - rayPoint;
